@@ -21,6 +21,9 @@ namespace BeldaRix
     namespace Communication
     {
         public interface IBaseObserver<T> where T : IPacket { void NewData(T value); }
+        public interface IRawDataObserver           : IBaseObserver<RawDataPacket>  { }
+        public interface IAuxObserver               : IBaseObserver<AuxPacket>      { }
+        public interface IDataObserver              : IBaseObserver<DataPacket>     { }
         public interface IBus<P, O>  : IObservable<O> where P : IPacket { void Send(P packet); }
         /// <summary>
         /// Parsers are fed raw byte chunks with Add, then drained by calling Get while ItemParsed

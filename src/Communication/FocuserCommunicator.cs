@@ -14,7 +14,9 @@ namespace BeldaRix.Communication {
             UP,
             DOWN,
             LEFT,
-            RIGHT
+            RIGHT,
+            POS = LEFT,
+            NEG = RIGHT
         }
 
         private AuxCommunicator _comm;
@@ -94,8 +96,8 @@ namespace BeldaRix.Communication {
         }
 
         public void Slew(DIRECTION dir, int rate) {
-            // Only LEFT selects the positive slew command; UP, DOWN and RIGHT all select the
-            // negative one.
+            // Only LEFT (POS) selects the positive slew command; UP, DOWN and RIGHT (NEG) all
+            // select the negative one.
             AuxCommand cmd = (dir == DIRECTION.LEFT ? AuxMtrCommands.PMSLEW_RATE: AuxMtrCommands.NMSLEW_RATE);
             _comm.Send(AuxDevices.FOCUSER, cmd, new SlewRateAuxDatacs(rate));
         }
