@@ -22,6 +22,8 @@ namespace BeldaRix.Communication {
             try {
                 _port.Open();
                 isOpen = true;
+                // Mono never raises DataReceived, so there a thread hands waiting bytes on instead.
+                if (Type.GetType("Mono.Runtime") != null) new Thread(_MonoReceiveThread) { IsBackground = true }.Start();
                 // Notify observers of open
                 NotifyPortOpened();
                 return true;
@@ -70,6 +72,16 @@ namespace BeldaRix.Communication {
             byte[] _vals = new byte[numBytesRead];
             Array.Copy(_buf, _vals, numBytesRead);
             if (numBytesRead != 0) NotifyNewData(new RawDataPacket(_vals, false));
+        }
+
+        private void _MonoReceiveThread() {
+            try {
+                while (_port.IsOpen) {
+                    if (_port.BytesToRead > 0) _DataReceivedEvent(_port, null);
+                    else Thread.Sleep(5);
+                }
+            }
+            catch { }
         }
 
         private void _PortCloseThread() {
