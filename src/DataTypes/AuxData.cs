@@ -238,6 +238,7 @@ namespace BeldaRix.DataTypes {
 			if (bytes.Length == 3) {
 				var value = (bytes[0] << 16) | (bytes[1] << 8) | (bytes[2] << 0);
 				rate = (decimal)value / 10240;
+				this.bytes = bytes;
 				brief = rate.ToString("0.##") + " arc-sec / sec";
 			}
 	    }
@@ -398,7 +399,7 @@ namespace BeldaRix.DataTypes {
 			this.bytes = bytes;
 			// Any non-zero first byte counts as yes. An empty array throws.
 			this.yes = bytes[0] != 0;
-			this.brief = yes ? "ENABLED" : "ENABLED";
+			this.brief = yes ? "ENABLED" : "DISABLED";
 		}
 
 		public YesNoAuxData(bool yes) : this(new byte[] { yes ? (byte)1 : (byte)0 }) {}
