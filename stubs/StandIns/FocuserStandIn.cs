@@ -91,6 +91,7 @@ namespace StandIns {
 		private TcpListener _listener;
 		private List<TcpClient> _clients = new List<TcpClient>();
 		private Process _socat;
+		private string _link;
 
 		/// <summary>
 		/// Reads a motor's state (the focuser's by default) as it is now.
@@ -117,16 +118,18 @@ namespace StandIns {
 		public string StartSerialLink() {
 			int n = 0;
 			while (File.Exists("/dev/ttyUSB" + n)) n++;
-			string link = "/dev/ttyUSB" + n;
-			_socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + link + " tcp:127.0.0.1:" + port) { UseShellExecute = false });
-			for (int i = 0; i < 100 && !File.Exists(link); i++) Thread.Sleep(50);
-			return link;
+			_link = "/dev/ttyUSB" + n;
+			_socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + _link + " tcp:127.0.0.1:" + port) { UseShellExecute = false });
+			for (int i = 0; i < 100 && !File.Exists(_link); i++) Thread.Sleep(50);
+			return _link;
 		}
 
 		public void Dispose() {
 			_listener.Stop();
 			lock (_clients) foreach (var c in _clients) c.Close();
 			if (_socat != null && !_socat.HasExited) { _socat.Kill(); _socat.WaitForExit(); }
+			// A killed socat leaves its link behind.
+			if (_link != null) File.Delete(_link);
 		}
 
 		private void _Accept() {
