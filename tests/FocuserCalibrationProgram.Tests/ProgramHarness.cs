@@ -19,6 +19,7 @@ namespace FocuserCalibrationProgram.Tests {
 		public ProgramHarness() {
 			_ui = new Thread(() => typeof(CalibrateFocuserView).Assembly.EntryPoint.Invoke(null, null));
 			_ui.SetApartmentState(ApartmentState.STA);
+			_ui.IsBackground = true;
 			_ui.Start();
 			Assert.True(WaitFor(() => (view = Application.OpenForms.OfType<CalibrateFocuserView>().FirstOrDefault()) != null && view.IsHandleCreated));
 		}
@@ -72,8 +73,14 @@ namespace FocuserCalibrationProgram.Tests {
 			focuser = new FocuserStandIn(handController);
 			focuser.Read(m => m.posBacklash = backlash);
 			link = focuser.StartSerialLink();
-			Click(view.connectButton);
-			WaitForStatus("Focuser has been detected on port ", 30);
+			try {
+				Click(view.connectButton);
+				WaitForStatus("Focuser has been detected on port ", 30);
+			}
+			catch {
+				Dispose();
+				throw;
+			}
 		}
 
 		public override void Dispose() {
