@@ -54,8 +54,8 @@ namespace StandIns {
 		public byte[] Handle(AuxCommand cmd, byte[] data) {
 			Advance();
 			if (cmd == AuxMtrCommands.GET_POSITION) return AuxCommon.GetBAM(position);
-			if (cmd == AuxMtrCommands.GOTO || cmd == AuxMtrCommands.GOTO2) { target = _ToInt(data); goingTo = true; slewRate = 0; }
-			else if (cmd == AuxMtrCommands.SET_POSITION) position = _ToInt(data);
+			if (cmd == AuxMtrCommands.GOTO || cmd == AuxMtrCommands.GOTO2) { target = new BamAuxData(data).valueBam; goingTo = true; slewRate = 0; }
+			else if (cmd == AuxMtrCommands.SET_POSITION) position = new BamAuxData(data).valueBam;
 			else if (cmd == AuxMtrCommands.IS_GOTO_OVER) return new byte[] { goingTo ? (byte)0x00 : (byte)0xFF };
 			else if (cmd == AuxMtrCommands.PMSLEW_RATE) { slewRate = data[0]; goingTo = false; }
 			else if (cmd == AuxMtrCommands.NMSLEW_RATE) { slewRate = -data[0]; goingTo = false; }
@@ -72,10 +72,6 @@ namespace StandIns {
 			else if (cmd == AuxMtrCommands.GET_VERSION) return new byte[] { 7, 11, 0x04, 0xD2 };
 			else settings[cmd.value] = data;
 			return new byte[0];
-		}
-
-		private static int _ToInt(byte[] data) {
-			return data.Aggregate(0, (value, b) => (value << 8) | b);
 		}
 	}
 

@@ -92,7 +92,7 @@ namespace FocuserCalibrationProgram.Tests {
 
 		private static int[] Gotos(StandIns.FocuserStandIn focuser) {
 			lock (focuser) return focuser.received.Where(p => p.command == AuxMtrCommands.GOTO.value)
-				.Select(p => (p.data[0] << 16) | (p.data[1] << 8) | p.data[2]).ToArray();
+				.Select(p => new BamAuxData(p.data).valueBam).ToArray();
 		}
 
 		[Fact]
