@@ -245,9 +245,7 @@ namespace BeldaRix.DataTypes {
 
 		public ArcsecPerSecAuxData(decimal rate) {
 			this.rate = rate;
-			// Uses a different scale from the decoder (1024 against 10240), and the fraction is
-			// truncated before multiplying.
-			var value = (int)rate * 1024;
+			var value = (int)(rate * 10240);
 			this.bytes = new byte[3];
 			this.bytes[0] = (byte)(value >> 16);
 			this.bytes[1] = (byte)(value >> 8);
@@ -326,8 +324,7 @@ namespace BeldaRix.DataTypes {
 			this.rate = rate;
 			this.brief = rate.ToString() + " deg / sec";
 			this.bytes = new byte[2];
-			// Encodes with a factor of 1000 while the decoder divides by 10000.
-			var value = (int)(rate * 1000);
+			var value = (int)(rate * 10000);
 			this.bytes[0] = (byte)(value >> 8);
 			this.bytes[1] = (byte)(value);
 		}

@@ -42,7 +42,7 @@ namespace FocuserCalibrationProgram.Tests {
 				comm.SetBacklash(42);
 				Assert.Equal(42, comm.GetBacklash());
 				Assert.Equal(42, focuser.Read(m => m.negBacklash));
-				Assert.Equal(new byte[] { 0, 8, 0 }, Kept(focuser, AuxMtrCommands.PTRACK, AuxDevices.FOCUSER));
+				Assert.Equal(new byte[] { 0, 0x64, 0 }, Kept(focuser, AuxMtrCommands.PTRACK, AuxDevices.FOCUSER));
 				Assert.Equal(new byte[] { 1 }, Kept(focuser, AuxMtrCommands.SET_CUSTOM_RATE9_ENA, AuxDevices.FOCUSER));
 				Assert.Equal(new byte[] { 0x05, 0xDC }, Kept(focuser, AuxMtrCommands.SET_CUSTOM_RATE9, AuxDevices.FOCUSER));
 				Assert.Equal(new byte[] { 0x01, 0x2C }, Kept(focuser, AuxMtrCommands.SET_PID_KP, AuxDevices.FOCUSER));
@@ -115,7 +115,7 @@ namespace FocuserCalibrationProgram.Tests {
 				comm.DisableSwitches();
 				comm.SendCommand(new AuxPacket(AuxDevices.NEX_REMOTE, AuxDevices.AZM, AuxMtrCommands.CORDWRAP_ON, true, true));
 				comm.IsGotoOver();
-				Assert.Equal(new byte[] { 0, 4, 0 }, Kept(focuser, AuxMtrCommands.NTRACK, AuxDevices.ALT));
+				Assert.Equal(new byte[] { 0, 0x28, 0 }, Kept(focuser, AuxMtrCommands.NTRACK, AuxDevices.ALT));
 				Assert.Equal(new byte[] { 0x07, 0xD0 }, Kept(focuser, AuxMtrCommands.SET_CUSTOM_RATE9, AuxDevices.AZM));
 				Assert.Equal(new byte[] { 0, 3 }, Kept(focuser, AuxMtrCommands.SET_PID_KD, AuxDevices.ALT));
 				Assert.Equal(new byte[] { 0 }, Kept(focuser, AuxMtrCommands.SET_HARDSWITCH_ENABLE, AuxDevices.ALT));

@@ -67,7 +67,8 @@ namespace FocuserCalibrationProgram.Tests {
 			Assert.Equal(new byte[] { 0, 0x28, 0 }, rate.bytes);
 			Assert.Equal(9, new AuxPacket(AuxDevices.NEX_REMOTE, AuxDevices.AZM, AuxMtrCommands.PTRACK, rate, true, true).ToBinary().Length);
 			Assert.Null(new ArcsecPerSecAuxData(new byte[] { 1 }).bytes);
-			Assert.Equal(new byte[] { 0, 8, 0 }, new ArcsecPerSecAuxData(2.5m).bytes);
+			var sent = new ArcsecPerSecAuxData(2.5m).bytes;
+			Assert.Equal(new object[] { new byte[] { 0, 0x64, 0 }, 2.5m }, new object[] { sent, new ArcsecPerSecAuxData(sent).rate });
 
 			Assert.Equal(new object[] { 5, "RATE 5" }, new object[] { new SlewRateAuxDatacs(new byte[] { 5 }).rate, new SlewRateAuxDatacs(5).brief });
 			Assert.Equal(new byte[] { 5 }, new SlewRateAuxDatacs(5).bytes);
@@ -77,7 +78,7 @@ namespace FocuserCalibrationProgram.Tests {
 
 			var degrees = new DegPerSecAuxData(new byte[] { 0, 100 });
 			Assert.Equal(new object[] { 0.01m, "0.01 deg / sec" }, new object[] { degrees.rate, degrees.brief });
-			Assert.Equal(new byte[] { 0x05, 0xDC }, new DegPerSecAuxData(1.5m).bytes);
+			Assert.Equal(new byte[] { 0x3A, 0x98 }, new DegPerSecAuxData(1.5m).bytes);
 		}
 
 		[Fact]
