@@ -39,14 +39,15 @@ namespace BeldaRix.Communication {
 
         public bool Connect() {
             // Asks the focuser for its version; a reply within the timeout counts as connected,
-            // and the version stays null if the data is not VersionAuxData.
+            // and its bytes are read as the version.
             Optional<AuxPacket> resp = _comm.GetResponse(
                 new AuxPacket(AuxDevices.NEX_REMOTE, AuxDevices.FOCUSER, AuxMtrCommands.GET_VERSION, true, true),
                 _timeout
             );
 
+            connected = resp.isValid;
             if (resp.isValid) {
-                version = resp.value.data as VersionAuxData;
+                version = new VersionAuxData(resp.value.data.bytes);
                 return true;
             }
             return false;

@@ -38,8 +38,9 @@ namespace BeldaRix.Communication {
                 new TimeSpan(0, 0, 1)
             );
 
+            connected = resp.isValid;
             if (resp.isValid) {
-                version = resp.value.data as VersionAuxData;
+                version = new VersionAuxData(resp.value.data.bytes);
                 return true;
             }
             return false;

@@ -21,6 +21,7 @@ namespace FocuserCalibrationProgram.Tests {
 			using (var focuser = new FocuserStandIn()) {
 				var comm = new FocuserCommunicator(Link(focuser));
 				Assert.True(comm.Connect());
+				Assert.Equal(new object[] { true, 7, 11, 1234 }, new object[] { comm.connected, comm.version.major, comm.version.minor, comm.version.build });
 
 				comm.SetPosition(1000);
 				Assert.Equal(1000, comm.GetPosition().value);
@@ -72,6 +73,7 @@ namespace FocuserCalibrationProgram.Tests {
 			var comm = new FocuserCommunicator(new AuxCommunicator(new AuxBus(new TestPort())));
 			comm.SetTimeOut(TimeSpan.FromMilliseconds(100));
 			Assert.False(comm.Connect());
+			Assert.False(comm.connected);
 			Assert.False(comm.GetPosition().isValid);
 			Assert.False(comm.IsGotoOver().isValid);
 			Assert.False(comm.IsCalibrated());
@@ -84,6 +86,7 @@ namespace FocuserCalibrationProgram.Tests {
 			using (var focuser = new FocuserStandIn()) {
 				var comm = new TelescopeCommunicator(Link(focuser));
 				Assert.True(comm.Connect());
+				Assert.Equal(new object[] { true, 7, 11, 1234 }, new object[] { comm.connected, comm.version.major, comm.version.minor, comm.version.build });
 				byte alt = AuxDevices.ALT.value, azm = AuxDevices.AZM.value;
 				Func<byte, int> position = axis => focuser.Read(m => m.position, axis);
 
