@@ -22,14 +22,14 @@ namespace BeldaRix.DataTypes {
 		}
 
 		public override int GetHashCode() {
- 			 return base.GetHashCode();
+ 			 return value.GetHashCode();
 		}
 
 		public override bool Equals(object obj) {
 			if (obj == null)
 				return false;
 			else
-				return Equals((AuxCommand)obj);
+				return obj is AuxCommand && Equals((AuxCommand)obj);
 		}
 
 		public override string ToString() {

@@ -29,8 +29,8 @@ namespace BeldaRix.DataTypes {
 		}
 
 		public bool Equals(AuxDevice other) {
-			// Equality compares code and name only. GetHashCode is still the reference hash, so
-			// equal devices can hash differently in dictionaries.
+			// Equality compares code and name only; GetHashCode takes the code, so equal devices
+			// hash alike.
 			return other.value == value && other.name == name;
 		}
 
@@ -38,11 +38,11 @@ namespace BeldaRix.DataTypes {
 			if (obj == null)
 				return false;
 			else
-				return Equals((AuxDevice)obj);
+				return obj is AuxDevice && Equals((AuxDevice)obj);
 		}
 
 		public override int GetHashCode() {
- 			 return base.GetHashCode();
+ 			 return value.GetHashCode();
 		}
 
 		public override string ToString() {

@@ -24,10 +24,7 @@ namespace BeldaRix.DataTypes
         /// The same code both sets and gets the limit.
         /// </summary>
         public static readonly AuxCommand CURRENT_LIMIT = new AuxCommand(0x18, "CURRENT_LIMIT", "set/get setting for Current Capacity of external power");
-        /// <summary>
-        /// The displayed name of FORCE_SLEEP ends with a space, so a match by name must include it.
-        /// </summary>
-        public static readonly AuxCommand FORCE_SLEEP = new AuxCommand(0x19, "FORCE_SLEEP ", "Puts the mount into sleep mode regardless of switch state");
+        public static readonly AuxCommand FORCE_SLEEP = new AuxCommand(0x19, "FORCE_SLEEP", "Puts the mount into sleep mode regardless of switch state");
 
         public static readonly AuxCommand GET_VERSION = new AuxCommand(0xFE, "GET_VERSION", "Version information");
     }

@@ -15,10 +15,9 @@ namespace BeldaRix.DataTypes
         }
 
         /// <summary>
-        /// The displayed name ends with a space, so a match by name must include it. The payload is
-        /// a four-byte integer baud rate.
+        /// The payload is a four-byte integer baud rate.
         /// </summary>
-        public static readonly AuxCommand SET_AUX_BAUD = new AuxCommand(0x51, "SET_AUX_BAUD ", "data is a four byte INT containing the baud rate to set the aux IO to");
+        public static readonly AuxCommand SET_AUX_BAUD = new AuxCommand(0x51, "SET_AUX_BAUD", "data is a four byte INT containing the baud rate to set the aux IO to");
         public static readonly AuxCommand SET_ENABLED_PTE = new AuxCommand(0x52, "SET_ENABLED_PTE", "data is one byte boolean, true = enabled, false = disabled"); 
         /// <summary>
         /// The message goes only to the PTE's outside connection.

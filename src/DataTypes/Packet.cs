@@ -90,19 +90,18 @@ namespace BeldaRix.DataTypes
             if (obj != null)
             {
                 AuxPacket p = obj as AuxPacket;
-                return p.source.value == source.value && p.destination.value == destination.value && p.command.value == command.value;
+                return p != null && p.source.value == source.value && p.destination.value == destination.value && p.command.value == command.value;
             }
             else
                 return false;
         }
 
         /// <summary>
-        /// The hash stays reference-based, so equal packets can hash differently and are unsuitable
-        /// as dictionary keys.
+        /// The hash is taken from the same values as Equals, so equal packets hash alike.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return (source.value << 16) | (destination.value << 8) | command.value;
         }
     }
 
@@ -190,10 +189,7 @@ namespace BeldaRix.DataTypes
         public static readonly PlusType MIN_VERSION = new PlusType(0x04, "MIN_VERSION", "Minimum supported boot-loader version");
         public static readonly PlusType SET_PKG_STATUS = new PlusType(0x05, "SET_PKG_STATUS", "");
         public static readonly PlusType SET_MODE = new PlusType(0x06, "SET_MODE", "");
-        /// <summary>
-        /// The name carries a trailing space, so looking it up by "EXECUTE" fails.
-        /// </summary>
-        public static readonly PlusType EXECUTE = new PlusType(0x07, "EXECUTE ", "");
+        public static readonly PlusType EXECUTE = new PlusType(0x07, "EXECUTE", "");
         public static readonly PlusType PASSTHROUGH = new PlusType(0x08, "PASSTHROUGH", "");
         public static readonly PlusType BOOTINFO = new PlusType(0x09, "BOOTINFO", "Requests the boot information");
         public static readonly PlusType SERIALIZATION = new PlusType(0x0A, "SERIALIZATION", "Enables / disables serialization of data packets");
@@ -305,7 +301,7 @@ namespace BeldaRix.DataTypes
 
         override public int GetHashCode()
         {
-            return base.GetHashCode();
+            return value.GetHashCode();
         }
 
         override public String ToString()

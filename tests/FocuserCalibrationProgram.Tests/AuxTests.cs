@@ -14,6 +14,7 @@ namespace FocuserCalibrationProgram.Tests {
 		public void BuiltFrameParsesBackWholeSplitOrSeveral() {
 			var frame = GOTO.ToBinary();
 			Assert.Equal(new byte[] { 0x3B, 6, 0x22, 0x12, 2, 1, 2, 3, 0xBE }, frame);
+			Assert.False(GOTO.Equals(frame));
 
 			var parser = new AuxParser();
 			parser.Add(frame.Take(4).ToArray());

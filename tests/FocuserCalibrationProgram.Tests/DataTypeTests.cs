@@ -125,7 +125,7 @@ namespace FocuserCalibrationProgram.Tests {
 			Assert.Same(AuxMtrCommands.IS_HS_CALIBRATED, AuxDevices.FOCUSER.commands.Get(43));
 			Assert.Same(AuxGpsCommands.LAT, AuxDevices.GPS.commands.Get("LAT"));
 			Assert.Same(AuxRtcCommands.SET_TIME, AuxDevices.RTC.commands.Get(0xB3));
-			Assert.True(AuxDevices.POWER.commands.Has("FORCE_SLEEP ") && !AuxDevices.POWER.commands.Has("FORCE_SLEEP"));
+			Assert.True(AuxDevices.POWER.commands.Has("FORCE_SLEEP"));
 			Assert.False(AuxDevices.SSI_BOX.commands.Has(1));
 			Assert.Equal("UNKNOWN: 0x3A", AuxDevices.WIFI.commands.Get(0x3A).name);
 			Assert.Equal(0, AuxDevices.LAMP.commands.Get("NONE").value);
@@ -133,9 +133,9 @@ namespace FocuserCalibrationProgram.Tests {
 				Assert.All(device.commands, c => Assert.Same(c, device.commands.Get(c.value)));
 
 			Assert.Same(PlusRequests.PASSTHROUGH, PlusRequests.Get(0x08));
-			Assert.True(PlusRequests.Has("EXECUTE ") && !PlusRequests.Has("EXECUTE") && !PlusRequests.Has(0x0B));
+			Assert.True(PlusRequests.Has("EXECUTE") && !PlusRequests.Has(0x0B));
 			Assert.Equal("UNKNOWN: 0B", PlusRequests.Get(0x0B).name);
-			Assert.Equal(0, PlusRequests.Get("EXECUTE").value);
+			Assert.Equal(0, PlusRequests.Get("NONE").value);
 			Assert.Same(PlusTypes.ERROR, PlusTypes.Get("ERROR"));
 			Assert.True(PlusTypes.Has(0x09) && !PlusTypes.Has(0x03) && !PlusTypes.Has("NONE"));
 			Assert.Equal("UNKNOWN: 03", PlusTypes.Get(0x03).name);
