@@ -131,30 +131,39 @@ namespace BeldaRix
                 this.isOpen = false;
             }
 
+            /// <summary>
+            /// Listeners are called from a copy taken under the list's lock, since another thread
+            /// may assign or remove one meanwhile.
+            /// </summary>
             protected void NotifyNewData(RawDataPacket packet)
             {
-                foreach (IRawDataObserver observer in _dataObservers) observer.NewData(packet);
+                foreach (IRawDataObserver observer in _Copy(_dataObservers)) observer.NewData(packet);
             }
 
             protected void NotifyPortOpened()
             {
                 // Each listener receives a new configuration object rather than a shared one.
-                foreach (IPortObserver observer in _portObservers) observer.PortOpened(new PortConfiguration(type, name, value));
+                foreach (IPortObserver observer in _Copy(_portObservers)) observer.PortOpened(new PortConfiguration(type, name, value));
             }
 
             protected void NotifyPortClosed()
             {
-                foreach (IPortObserver observer in _portObservers) observer.PortClosed();
+                foreach (IPortObserver observer in _Copy(_portObservers)) observer.PortClosed();
+            }
+
+            private static List<T> _Copy<T>(List<T> observers)
+            {
+                lock (observers) return observers.ToList();
             }
 
             public void Assign(IRawDataObserver o)
             {
-                _dataObservers.Add(o);
+                lock (_dataObservers) _dataObservers.Add(o);
             }
 
             public void Remove(IRawDataObserver o)
             {
-                _dataObservers.Remove(o);
+                lock (_dataObservers) _dataObservers.Remove(o);
             }
 
             /// <summary>
@@ -163,20 +172,20 @@ namespace BeldaRix
             /// </summary>
             public void Assign(IPortObserver o)
             {
-                _portObservers.Add(o);
+                lock (_portObservers) _portObservers.Add(o);
                 if (isOpen) o.PortOpened(new PortConfiguration(type, name, value));
                 else o.PortClosed();
             }
 
             public void Remove(IPortObserver o)
             {
-                _portObservers.Remove(o);
+                lock (_portObservers) _portObservers.Remove(o);
             }
 
             public void ClearObserver()
             {
-                _portObservers.Clear();
-                _dataObservers.Clear();
+                lock (_portObservers) _portObservers.Clear();
+                lock (_dataObservers) _dataObservers.Clear();
             }
 
             public override string ToString()
@@ -300,10 +309,11 @@ namespace BeldaRix
 
                     try
                     {
-                        // Connect is bounded to 5 seconds; on timeout the client is left as is and
-                        // Open reports failure.
+                        // Connect is bounded to 5 seconds; on timeout the client is closed and Open
+                        // reports failure.
                         if (!result.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(5), false))
                         {
+                            _tcpClient.Close();
                             isOpen = false;
                             return false;
                         }
@@ -318,6 +328,7 @@ namespace BeldaRix
                         }
                         else
                         {
+                            _tcpClient.Close();
                             return false;
                         }
                     }
@@ -369,6 +380,8 @@ namespace BeldaRix
                     // Received bytes are copied out before the next read is queued, because that
                     // read reuses the shared buffer.
                     var actual = _tcpClient.GetStream().EndRead(ar);
+                    // A zero-length read means the remote end closed the connection.
+                    if (actual == 0) { Close(); return; }
                     var notActual = new byte[actual];
                     Array.Copy(_rxBuffer, notActual, actual);
                     _tcpClient.GetStream().BeginRead(_rxBuffer, 0, _RX_BUFFER_LENGTH, _RxDataAvailable, this);
@@ -376,6 +389,12 @@ namespace BeldaRix
                     // A zero-length read is not passed on to listeners.
                     if (actual != 0)
                         NotifyNewData(new RawDataPacket(notActual, false));
+                }
+                catch (System.IO.IOException)
+                {
+                    // A network error ends reading for good, so the link is closed and listeners
+                    // told.
+                    Close();
                 }
                 catch
                 {

@@ -84,7 +84,8 @@ namespace BeldaRix.Communication
                 auxPacket = new AuxPacket(src, dst, c, d, false, isTx);
             }
             // Every packet is remembered so _IsCommand can match a later reply with ambiguous
-            // direction.
+            // direction; entries past the 200 ms that _IsCommand looks back are let go.
+            while (_auxMemory.Count > 0 && _auxMemory.Peek().timeStamp < DateTime.Now - new TimeSpan(0, 0, 0, 0, 200)) _auxMemory.Dequeue();
             _auxMemory.Enqueue(auxPacket);
             return auxPacket;
         }

@@ -4,12 +4,13 @@ using BeldaRix.DataTypes;
 
 namespace BeldaRix.Communication
 {
-    public class AuxCommunicator : IAuxObserver, IBaseObserver<AuxPacket>
+    public class AuxCommunicator : IAuxObserver, IBaseObserver<AuxPacket>, IDisposable
     {
         private AuxableBus _bus;
         private Queue<AuxPacket> _receivedPackets = new Queue<AuxPacket>();
         /// <summary>
-        /// Subscribes to the bus on creation; the finalizer unsubscribes.
+        /// Subscribes to the bus on creation; Dispose unsubscribes, and so does the finalizer once
+        /// the bus, which holds this object, is gone too.
         /// </summary>
         public AuxCommunicator(AuxableBus bus)
         {
@@ -18,6 +19,11 @@ namespace BeldaRix.Communication
         }
 
         ~AuxCommunicator()
+        {
+            _bus.Remove(this);
+        }
+
+        public void Dispose()
         {
             _bus.Remove(this);
         }
@@ -39,7 +45,7 @@ namespace BeldaRix.Communication
         public Optional<AuxPacket> GetResponse(AuxPacket packet, TimeSpan waitTime)
         {
             DateTime timeout = DateTime.Now + waitTime;
-            _receivedPackets.Clear();
+            lock (_receivedPackets) _receivedPackets.Clear();
             Send(packet);
             while (DateTime.Now < timeout)
             {
@@ -51,12 +57,13 @@ namespace BeldaRix.Communication
         }
 
         /// <summary>
-        /// Only received packets are queued, so the echo of our own send is ignored.
+        /// Only received packets are queued, so the echo of our own send is ignored. The bus
+        /// delivers on the port's thread, so the queue is only touched under its lock.
         /// </summary>
         public void NewData(AuxPacket value)
         {
             if (!value.isTx)
-                _receivedPackets.Enqueue(value);
+                lock (_receivedPackets) _receivedPackets.Enqueue(value);
         }
 
         private bool _HasResponse(AuxPacket packet, ref AuxPacket resp)
@@ -67,7 +74,8 @@ namespace BeldaRix.Communication
             {
                 try
                 {
-                    AuxPacket p = _receivedPackets.Dequeue();
+                    AuxPacket p;
+                    lock (_receivedPackets) p = _receivedPackets.Dequeue();
                     if (p != null
                         && (p.source) == (packet.destination)
                         && (p.destination) == (packet.source)

@@ -108,11 +108,11 @@ namespace BeldaRix.Communication {
             byte src, dst, cmd;
             byte[] data;
             // Extended packets are copied but never queued, so they are dropped once the buffer is
-            // cleared below.
+            // cleared below. Their data is what lies between the 5 header bytes and the checksum.
             if (_isExtened) {
                 src = dst = cmd = 0;
-                data = new byte[_GetExtPacketLength()];
-                Array.Copy(_rawData.ToArray(), 5, data, 0, _GetExtPacketLength());
+                data = new byte[_rawData.Count - 6];
+                Array.Copy(_rawData.ToArray(), 5, data, 0, data.Length);
             }
             else {
                 if (_rawData.Count > 4) {

@@ -52,12 +52,13 @@ namespace BeldaRix.Communication
         //For reference, please see AuxBus.cs
         public override void NewData(RawDataPacket data)
         {
-            if ((_observer != null) && !data.isTx)
+            // Bytes that come before any request have nothing to pair with and are not kept.
+            if ((_observer != null) && !data.isTx && _lastPacketSent != null)
             {
                 receivedBytes.AddRange(data.bytes);
 
                 // A reply is 8 data bytes followed by 0x23, which must end the current chunk;
-                // other lengths keep accumulating.
+                // shorter input keeps accumulating, and anything else is dropped.
                 if(receivedBytes.Count() == EXPECTED_BYTES_RECEIVED + 1  && data.bytes[data.bytes.Length -1] == 0x23)
                 {
                     receivedBytes.RemoveAt(receivedBytes.Count - 1);
@@ -67,6 +68,7 @@ namespace BeldaRix.Communication
                     receivedBytes.Clear();
                     _observer.NewData(p);
                 }
+                else if (receivedBytes.Count() > EXPECTED_BYTES_RECEIVED) receivedBytes.Clear();
             }
         }
 

@@ -6,7 +6,7 @@ using BeldaRix.DataTypes;
 
 namespace BeldaRix.Communication
 {
-    public class DataCommunicator : IRawDataObserver, IBaseObserver<RawDataPacket>
+    public class DataCommunicator : IRawDataObserver, IBaseObserver<RawDataPacket>, IDisposable
     {
         private Port _port;
         private Queue<byte> _receivedData = new Queue<byte>();
@@ -18,6 +18,14 @@ namespace BeldaRix.Communication
         }
 
         ~DataCommunicator()
+        {
+            _port.Remove(this);
+        }
+
+        /// <summary>
+        /// Unhooks from the port, which otherwise keeps this object, and so its finalizer, alive.
+        /// </summary>
+        public void Dispose()
         {
             _port.Remove(this);
         }
@@ -34,22 +42,29 @@ namespace BeldaRix.Communication
 
         public int GetByteCount()
         {
-            return _receivedData.Count;
+            lock (_receivedData) return _receivedData.Count;
         }
 
+        /// <summary>
+        /// The port's receive thread fills the queue, so it is only touched under its lock.
+        /// </summary>
         public byte[] GetReceivedBytes()
         {
-            byte[] bytes = _receivedData.ToArray();
-            _receivedData.Clear();
-            return bytes;
+            lock (_receivedData)
+            {
+                byte[] bytes = _receivedData.ToArray();
+                _receivedData.Clear();
+                return bytes;
+            }
         }
 
         public void NewData(RawDataPacket value)
         {
             if (!value.isTx)
             {
-                foreach (byte b in value.bytes)
-                    _receivedData.Enqueue(b);
+                lock (_receivedData)
+                    foreach (byte b in value.bytes)
+                        _receivedData.Enqueue(b);
             }
         }
     }

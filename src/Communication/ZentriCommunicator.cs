@@ -8,11 +8,12 @@ namespace BeldaRix.Communication {
     /// Drives the Wi-Fi module's text command interface over the same port, collecting received
     /// text into _resp.
     /// </summary>
-    public class ZentriCommunicator : IRawDataObserver {
+    public class ZentriCommunicator : IRawDataObserver, IDisposable {
 
         private Port _port;
         private string _resp = "";
         private Queue<byte> _dataResp = new Queue<byte>();
+        private object _lock = new object();
 
         public ZentriCommunicator(Port port) {
             _port = port;
@@ -20,15 +21,20 @@ namespace BeldaRix.Communication {
         }
 
         /// <summary>
-        /// Unhooks from the port only when the garbage collector finalizes this object.
+        /// The port holds this object, so the finalizer runs only once the port is gone too;
+        /// Dispose unhooks from the port at once.
         /// </summary>
         ~ZentriCommunicator() {
             _port.Remove(this);
         }
 
+        public void Dispose() {
+            _port.Remove(this);
+        }
+
         public void NewData(RawDataPacket value) {
             // Transmitted echoes are skipped so that _resp holds only the module's replies.
-            if (!value.isTx) _resp += Encoding.Default.GetString(value.bytes);
+            lock (_lock) if (!value.isTx) _resp += Encoding.Default.GetString(value.bytes);
         }
 
         public void Set(string str) {
@@ -77,7 +83,7 @@ namespace BeldaRix.Communication {
         private void _SendCommand(string command) {
             // The buffer is cleared before sending so that _SearchUntil only sees the reply to
             // this command.
-            _resp = "";
+            lock (_lock) _resp = "";
             _port.Send(Encoding.ASCII.GetBytes(command + "\r\n"));
         }
 

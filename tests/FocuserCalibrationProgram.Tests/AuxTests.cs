@@ -39,6 +39,7 @@ namespace FocuserCalibrationProgram.Tests {
 			parser.Add(new byte[] { 0x3B, 0x02 });                  // length under 3
 			parser.Add(new byte[] { 0x3B, 0x0C });                  // length over 11
 			parser.Add(badChecksum);
+			parser.Add(new byte[] { 0x3C, 0, 0, 0, 3, 5, 0xF8 });  // extended frame, not queued
 			Assert.False(parser.ItemParsed());
 			parser.Add(frame.Take(5).ToArray());
 			parser.Reset();
@@ -101,6 +102,11 @@ namespace FocuserCalibrationProgram.Tests {
 			Assert.Same(AuxMtrCommands.GOTO, p.command);
 			Assert.False(p.isCmd || p.isTx);
 			Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 }, p.data.bytes);
+
+			// A reply of another length is dropped, and the next one is still taken.
+			port.Receive(1, 2, 3, 4, 5, 6, 7, 8, 9, 0x23);
+			port.Receive(8, 7, 6, 5, 4, 3, 2, 1, 0x23);
+			Assert.Equal(new byte[] { 8, 7, 6, 5, 4, 3, 2, 1 }, seen.aux.Last().data.bytes);
 		}
 
 		[Fact]
@@ -123,6 +129,15 @@ namespace FocuserCalibrationProgram.Tests {
 			Assert.False(none.isValid);
 			Assert.Equal("no response detected", none.errorMessage);
 			Assert.True(DateTime.Now - start >= TimeSpan.FromMilliseconds(200));
+
+			// Replies keep being found while the port's thread delivers them among other traffic.
+			var other = new AuxPacket(AuxDevices.ALT, AuxDevices.NEX_REMOTE, AuxMtrCommands.GET_POSITION, false, false);
+			var answer = new AuxPacket(AuxDevices.FOCUSER, AuxDevices.NEX_REMOTE, AuxMtrCommands.GET_POSITION, false, false);
+			bool asking = true;
+			var delivery = System.Threading.Tasks.Task.Run(() => { while (asking) { comm.NewData(other); comm.NewData(answer); } });
+			for (int i = 0; i < 2000; i++) Assert.True(comm.GetResponse(query, TimeSpan.FromMilliseconds(200)).isValid);
+			asking = false;
+			delivery.Wait();
 		}
 	}
 }

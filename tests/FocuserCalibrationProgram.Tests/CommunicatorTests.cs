@@ -155,6 +155,10 @@ namespace FocuserCalibrationProgram.Tests {
 
 				comm.FactoryReset();
 				Assert.Equal("", module.settings["wlan.ssid"]);
+
+				Assert.True(comm.EnterCommandMode());
+				comm.Dispose();
+				Assert.False(comm.Get("wlan.mac").Item1);
 			}
 		}
 	}

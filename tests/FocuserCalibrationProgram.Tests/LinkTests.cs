@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using BeldaRix.Communication;
 using BeldaRix.DataTypes;
 using StandIns;
@@ -93,6 +94,19 @@ namespace FocuserCalibrationProgram.Tests {
 				Assert.False(port.Send(query));
 			}
 
+			// The remote end closing or resetting the connection closes the port.
+			var remoteEnd = new TcpListener(IPAddress.Loopback, 0);
+			remoteEnd.Start();
+			foreach (var reset in new[] { false, true }) {
+				var closing = new TcpPort("127.0.0.1", ((IPEndPoint)remoteEnd.LocalEndpoint).Port);
+				Assert.True(closing.Open());
+				var remote = remoteEnd.AcceptTcpClient();
+				if (reset) remote.LingerState = new LingerOption(true, 0);
+				remote.Close();
+				Assert.True(ProgramHarness.WaitFor(() => !closing.isOpen, 5));
+			}
+			remoteEnd.Stop();
+
 			var unused = new TcpListener(IPAddress.Loopback, 0);
 			unused.Start();
 			int free = ((IPEndPoint)unused.LocalEndpoint).Port;
@@ -119,6 +133,19 @@ namespace FocuserCalibrationProgram.Tests {
 			bus.Remove(seen);
 			port.Receive(1);
 			Assert.Equal(2, seen.data.Count);
+
+			// The port's thread delivers while listeners come and go and the bytes are read.
+			comm.GetReceivedBytes();
+			var delivery = Task.Run(() => { for (int i = 0; i < 100000; i++) port.Receive(1); });
+			int total = 0;
+			while (!delivery.IsCompleted) {
+				var other = new DataBus();
+				port.Assign(other);
+				port.Remove(other);
+				total += comm.GetReceivedBytes().Length;
+			}
+			delivery.Wait();
+			Assert.Equal(100000, total + comm.GetReceivedBytes().Length);
 		}
 	}
 }
