@@ -10,6 +10,7 @@ namespace BeldaRix.CustomControls
     public class NumericTextBox : TextBox
     {
         private int _lastCursorPosition;
+        private string _lastValidText = "";
 
         [System.ComponentModel.Description("Maximum value to be stored in the textbox")]
         [System.ComponentModel.Category("Behavior"), System.ComponentModel.DefaultValue(100)]
@@ -22,8 +23,8 @@ namespace BeldaRix.CustomControls
 
         protected override void OnKeyPress(KeyPressEventArgs e)
         {
-            // Caret position is saved before the key is applied so an over-limit digit can be
-            // removed at that spot.
+            // Caret position is saved before the key is applied so that it can be put back there
+            // when the key is refused.
             _lastCursorPosition = this.SelectionStart;
             if (Char.IsNumber(e.KeyChar) || e.KeyChar == 0x8 /*aka Backspace*/)
             {
@@ -35,15 +36,17 @@ namespace BeldaRix.CustomControls
 
         protected override void OnTextChanged(EventArgs e)
         {
-            // An empty box counts as valid; anything over MaxValue drops the character just typed,
-            // which raises this event again.
-            if (this.Text == "" || int.Parse(this.Text) <= MaxValue)
+            // An empty box counts as valid; text that is not a number at or below MaxValue, typed,
+            // pasted or assigned, gives way to the last valid text, which raises this event again.
+            int value;
+            if (this.Text == "" || (int.TryParse(this.Text, out value) && value <= MaxValue))
             {
+                _lastValidText = this.Text;
                 base.OnTextChanged(e);
             }
             else
             {
-                this.Text = this.Text.Remove(_lastCursorPosition, 1);
+                this.Text = _lastValidText;
                 this.SelectionStart = _lastCursorPosition;
             }
         }

@@ -20,7 +20,7 @@ namespace StandIns {
 	/// </summary>
 	public class Motor {
 		public const int GOTO_SPEED = 4000;           // steps per second
-		public const double CALIBRATION_STEP_SECONDS = 0.4;
+		public double calibrationStepSeconds = 0.4;
 
 		public int position = 20000;
 		public int target;
@@ -32,7 +32,7 @@ namespace StandIns {
 		private DateTime _calibrationStart, _lastUpdate = DateTime.Now;
 
 		public int calibrationStep {
-			get { return calibrating || calibrated ? Math.Min(12, (int)((DateTime.Now - _calibrationStart).TotalSeconds / CALIBRATION_STEP_SECONDS)) : 0; }
+			get { return calibrating || calibrated ? Math.Min(12, (int)((DateTime.Now - _calibrationStart).TotalSeconds / calibrationStepSeconds)) : 0; }
 		}
 
 		public void Advance() {

@@ -28,6 +28,15 @@ namespace FocuserCalibrationProgram.Tests {
 			Assert.Equal("", box.Text);
 			box.Text = "99";
 			Assert.Equal("99", box.Text);
+
+			// Pasted or assigned text that is no number, or over the limit, leaves the last valid text.
+			box.Text = "1\u00BD";
+			Assert.Equal("99", box.Text);
+			box.SelectionStart = 2;
+			box.Press('1');
+			box.Text = "";
+			box.Text = "100";
+			Assert.Equal("", box.Text);
 		}
 
 		[Fact]

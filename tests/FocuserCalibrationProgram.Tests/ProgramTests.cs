@@ -102,6 +102,14 @@ namespace FocuserCalibrationProgram.Tests {
 				program.Click(view.beginCalibrationButton);
 				program.WaitForStatus("Calibration has begun.");
 				Assert.True(program.focuser.Read(m => m.calibrating));
+
+				// A slow calibration holds other commands up by one poll at most.
+				program.focuser.Read(m => m.calibrationStepSeconds = 1.5);
+				Thread.Sleep(6000);
+				program.Click(view.slewPosButton, "1", view.slewRateBox);
+				Assert.True(ProgramHarness.WaitFor(() => program.focuser.Read(m => m.slewRate) == 7, 4));
+				program.focuser.Read(m => m.calibrationStepSeconds = 0.4);
+
 				program.Click(view.stopCalibrationButton);
 				program.WaitForStatus("Calibration has been ended");
 				Assert.Equal(0, program.Ui(() => view.progressBar.Value));
@@ -143,7 +151,12 @@ namespace FocuserCalibrationProgram.Tests {
 		[Fact]
 		public void ClosingStopsThreadsAndClosesPort() {
 			using (var program = new ConnectedHarness()) {
+				// A calibration under way is stopped first.
+				program.Click(program.view.beginCalibrationButton);
+				program.WaitForStatus("Calibration has begun.");
+				Thread.Sleep(700);
 				Assert.True(program.Close());
+				Assert.False(program.focuser.Read(m => m.calibrating));
 				Assert.False(PortMaster.IsPortOpen());
 				int count = program.focuser.Read(m => 0) + program.focuser.received.Count;
 				Thread.Sleep(1000);

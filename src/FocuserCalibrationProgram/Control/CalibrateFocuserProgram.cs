@@ -114,26 +114,30 @@ namespace FocuserCalibrationProgram.Control {
 		}
 
 		/// <summary>
-		/// Sends a calibration stop first and waits 250 ms so the loop can pass it to the focuser
-		/// before the threads are aborted.
+		/// Sends a calibration stop first: the loop takes it off the queue and is given 250 ms to
+		/// pass it to the focuser before the threads are aborted; on the loop thread itself it is
+		/// passed on here. The port is closed before the loop thread, which may be the caller, is
+		/// aborted.
 		/// </summary>
 		private void _ShutDownThreads() {
 			_calibrationEnabled = false;
 			_commands.Enqueue(COMMAND.ENABLE_CALIBRATE);
+			if (Thread.CurrentThread == _loopThread) _focuser.EnableCalibration(false);
+			else while (_loopThread != null && _loopThread.IsAlive && _commands.Contains(COMMAND.ENABLE_CALIBRATE)) Thread.Sleep(10);
 			Thread.Sleep(250);
 			if (_PositionMonitor != null && _PositionMonitor.IsAlive) _PositionMonitor.Abort();
 			if (_connectionThread != null && _connectionThread.IsAlive) _connectionThread.Abort();
-			if (_loopThread != null && _loopThread.IsAlive) _loopThread.Abort();
 			if (PortMaster.IsPortOpen()) PortMaster.ClosePort();
+			if (_loopThread != null && _loopThread.IsAlive) _loopThread.Abort();
 		}
 
 		/// <summary>
-		/// Produces one status poll every 500 ms. Polls pile up in the queue if the loop handles
-		/// them more slowly.
+		/// Produces a status poll every 500 ms, unless one is still waiting in the queue, so polls
+		/// never pile up when the loop handles them more slowly.
 		/// </summary>
 		private void _PositionMonitorThread() {
 			while (true) {
-				_commands.Enqueue(COMMAND.UPDATE_STATUS);
+				if (!_commands.Contains(COMMAND.UPDATE_STATUS)) _commands.Enqueue(COMMAND.UPDATE_STATUS);
 				Thread.Sleep(500);
 			}
 		}
