@@ -380,15 +380,14 @@ namespace BeldaRix
                     // Received bytes are copied out before the next read is queued, because that
                     // read reuses the shared buffer.
                     var actual = _tcpClient.GetStream().EndRead(ar);
-                    // A zero-length read means the remote end closed the connection.
+                    // A zero-length read means the remote end closed the connection; it is not
+                    // passed on to listeners.
                     if (actual == 0) { Close(); return; }
                     var notActual = new byte[actual];
                     Array.Copy(_rxBuffer, notActual, actual);
                     _tcpClient.GetStream().BeginRead(_rxBuffer, 0, _RX_BUFFER_LENGTH, _RxDataAvailable, this);
 
-                    // A zero-length read is not passed on to listeners.
-                    if (actual != 0)
-                        NotifyNewData(new RawDataPacket(notActual, false));
+                    NotifyNewData(new RawDataPacket(notActual, false));
                 }
                 catch (System.IO.IOException)
                 {

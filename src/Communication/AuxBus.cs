@@ -15,6 +15,7 @@ namespace BeldaRix.Communication
         private AuxParser _txParser = new AuxParser();
         private AuxParser _rxParser = new AuxParser();
         private Queue<AuxPacket> _auxMemory = new Queue<AuxPacket>();
+        private static readonly TimeSpan DELAY_TIME = new TimeSpan(0, 0, 0, 0, 200);
 
         /// <summary>
         /// Registers with the port at once, so data may arrive before any observer is assigned.
@@ -85,7 +86,7 @@ namespace BeldaRix.Communication
             }
             // Every packet is remembered so _IsCommand can match a later reply with ambiguous
             // direction; entries past the 200 ms that _IsCommand looks back are let go.
-            while (_auxMemory.Count > 0 && _auxMemory.Peek().timeStamp < DateTime.Now - new TimeSpan(0, 0, 0, 0, 200)) _auxMemory.Dequeue();
+            while (_auxMemory.Count > 0 && _auxMemory.Peek().timeStamp < DateTime.Now - DELAY_TIME) _auxMemory.Dequeue();
             _auxMemory.Enqueue(auxPacket);
             return auxPacket;
         }
@@ -112,7 +113,6 @@ namespace BeldaRix.Communication
                 while (_auxMemory.Count > 0)
                 {
                     AuxPacket p = _auxMemory.Dequeue();
-                    TimeSpan DELAY_TIME = new TimeSpan(0, 0, 0, 0, 200);
 
                     if (p.timeStamp < DateTime.Now - DELAY_TIME)
                     {
