@@ -383,11 +383,11 @@ namespace BeldaRix
                     // A zero-length read means the remote end closed the connection; it is not
                     // passed on to listeners.
                     if (actual == 0) { Close(); return; }
-                    var notActual = new byte[actual];
-                    Array.Copy(_rxBuffer, notActual, actual);
+                    var received = new byte[actual];
+                    Array.Copy(_rxBuffer, received, actual);
                     _tcpClient.GetStream().BeginRead(_rxBuffer, 0, _RX_BUFFER_LENGTH, _RxDataAvailable, this);
 
-                    NotifyNewData(new RawDataPacket(notActual, false));
+                    NotifyNewData(new RawDataPacket(received, false));
                 }
                 catch (System.IO.IOException)
                 {
