@@ -45,25 +45,25 @@ namespace BeldaRix.DataTypes {
 		public abstract IEnumerator<AuxCommand> GetEnumerator();
 
 		public bool Has(byte value) {
-			foreach (AuxCommand client in this) {
-				if (client.value == value)
+			foreach (AuxCommand command in this) {
+				if (command.value == value)
 					return true;
 			}
 			return false;
 		}
 
 		public bool Has(string name) {
-			foreach (AuxCommand client in this) {
-				if (client.name == name)
+			foreach (AuxCommand command in this) {
+				if (command.name == name)
 					return true;
 			}
 			return false;
 		}
 
 		public AuxCommand Get(byte value) {
-			foreach (AuxCommand client in this) {
-				if (client.value == value)
-					return client;
+			foreach (AuxCommand command in this) {
+				if (command.value == value)
+					return command;
 			}
 			// An unknown code returns a placeholder named with its hex value, e.g. 0x3A gives
 			// "UNKNOWN: 0x3A", and never null.
@@ -71,9 +71,9 @@ namespace BeldaRix.DataTypes {
 		}
 
 		public AuxCommand Get(string name) {
-			foreach (AuxCommand client in this) {
-				if (client.name == name)
-					return client;
+			foreach (AuxCommand command in this) {
+				if (command.name == name)
+					return command;
 			}
 			// An unknown name returns a placeholder with code 0.
 			return new AuxCommand(0, name, "COMMAND NOT KNOWN");
