@@ -22,8 +22,8 @@ namespace BeldaRix.Communication {
             deg = (int)angle;
             // Minutes and seconds come from the absolute fraction and are truncated; for example
             // 10.5125 gives 10° 30' 45". The sign is carried only by deg, so -0.5 shows as 0° 30'.
-            min = (int)(Math.Abs(angle - (decimal)deg) * 60.0m);
-            sec = (int)((((Math.Abs(angle - (decimal)deg) * 60.0m) - (decimal)min) * 60.0m));
+            min = (int)(Math.Abs(angle - deg) * 60.0m);
+            sec = (int)((((Math.Abs(angle - deg) * 60.0m) - min) * 60.0m));
             // Exactly zero counts as not positive.
             isPositive = angle > 0.0m;
         }
@@ -32,8 +32,8 @@ namespace BeldaRix.Communication {
             this.bam = AuxCommon.GetBAM(angle);
             this.angle = angle;
             deg = (int)angle;
-            min = (int)(Math.Abs(angle - (decimal)deg) * 60.0m);
-            sec = (int)((((Math.Abs(angle - (decimal)deg) * 60.0m) - (decimal)min) * 60.0m));
+            min = (int)(Math.Abs(angle - deg) * 60.0m);
+            sec = (int)((((Math.Abs(angle - deg) * 60.0m) - min) * 60.0m));
             isPositive = angle > 0.0m;
         }
 

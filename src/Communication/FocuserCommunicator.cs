@@ -79,7 +79,7 @@ namespace BeldaRix.Communication {
         }
 
         public void Goto(int position) {
-            _comm.Send(AuxDevices.FOCUSER, AuxMtrCommands.GOTO, new AuxData(AuxCommon.GetBAM((int)position)));
+            _comm.Send(AuxDevices.FOCUSER, AuxMtrCommands.GOTO, new AuxData(AuxCommon.GetBAM(position)));
         }
 
         public Optional<bool> IsGotoOver() {

@@ -258,7 +258,7 @@ namespace BeldaRix.DataTypes
 
         private System.Collections.IEnumerator GetEnumeratorPrivate()
         {
-            return (System.Collections.IEnumerator)this.GetEnumerator();
+            return this.GetEnumerator();
         }
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
@@ -382,7 +382,7 @@ namespace BeldaRix.DataTypes
 
         private System.Collections.IEnumerator GetEnumeratorPrivate()
         {
-            return (System.Collections.IEnumerator)this.GetEnumerator();
+            return this.GetEnumerator();
         }
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
