@@ -158,7 +158,7 @@ namespace FocuserCalibrationProgram.Tests {
 				Assert.True(program.Close());
 				Assert.False(program.focuser.Read(m => m.calibrating));
 				Assert.False(PortMaster.IsPortOpen());
-				int count = program.focuser.Read(m => 0) + program.focuser.received.Count;
+				int count = program.focuser.received.Count;
 				Thread.Sleep(1000);
 				Assert.Equal(count, program.focuser.received.Count);
 			}
