@@ -52,8 +52,7 @@ namespace BeldaRix.Communication
             p.Add(data.bytes);
             while (p.ItemParsed())
             {
-                AuxPacket auxp = _ToAuxPacket(p.Get(), data.isTx);
-                _NotifyObservers(auxp);
+                _NotifyObservers(_ToAuxPacket(p.Get(), data.isTx));
             }
         }
 

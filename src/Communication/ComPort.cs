@@ -37,8 +37,7 @@ namespace BeldaRix.Communication {
         public override bool Close() {
             // Closing runs on a separate thread, and only 100 ms is allowed before the state
             // changes, so Close never waits for the driver.
-            Thread _t = new Thread(_PortCloseThread);
-            _t.Start();
+            new Thread(_PortCloseThread).Start();
             Thread.Sleep(100);
             isOpen = false;
             NotifyPortClosed();

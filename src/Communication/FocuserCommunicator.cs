@@ -90,8 +90,7 @@ namespace BeldaRix.Communication {
 
             if (resp.isValid) {
                 // Any non-zero first data byte counts as goto finished.
-                bool r = resp.value.data.bytes[0] != 0x00;
-                return Optional<bool>.GetValid(r);
+                return Optional<bool>.GetValid(resp.value.data.bytes[0] != 0x00);
             }
             return Optional<bool>.GetInvalid("No response");
         }
